@@ -578,15 +578,15 @@ namespace Util.Video2Gif.Client
                         // interval at 0.5x gives 50 * 2.0 = 100, one second per frame. A 250 ms
                         // interval at 2x gives 25 * 0.5 = 12.5, which Convert.ToInt32 rounds to
                         // even, giving 12.
-                        images[idx].AnimationDelay = Convert.ToInt32((Config.ExtractFrameEveryXMilliSeconds / 10) * Config.OptionsSpeed);
+                        images[idx].AnimationDelay = (uint)Convert.ToInt32((Config.ExtractFrameEveryXMilliSeconds / 10) * Config.OptionsSpeed);
                         images[idx].Label = file.FullName;
                         if (Config.OptionsLiquidRescale)
                         {
-                            images[idx].LiquidRescale(Config.ResizeWidth, Config.ResizeHeight);
+                            images[idx].LiquidRescale((uint)Config.ResizeWidth, (uint)Config.ResizeHeight);
                         }
                         else
                         {
-                            images[idx].Resize(Config.ResizeWidth, Config.ResizeHeight);
+                            images[idx].Resize((uint)Config.ResizeWidth, (uint)Config.ResizeHeight);
                         }
                         // If both flags were set, sepia runs first and gray scale then removes its
                         // tint.
@@ -620,7 +620,7 @@ namespace Util.Video2Gif.Client
                     // Quantizing runs after all per-frame effects, so the colours those effects
                     // add are included in the reduced palette.
                     var settings = new QuantizeSettings();
-                    settings.Colors = Config.NrOfColors;
+                    settings.Colors = (uint)Config.NrOfColors;
                     images.Quantize(settings);
                     (sender as BackgroundWorker).ReportProgress(76);
                     images.OptimizePlus();
