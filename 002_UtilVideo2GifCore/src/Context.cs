@@ -20,8 +20,6 @@ namespace Util.Video2Gif.Core
             // Clears frames from an earlier run first, so stale img_N.jpeg files with higher
             // indices are not mixed into this set.
             RemoveAllTempFiles();
-			// Only the first path ever given is loaded; later calls with a different video keep
-			// reading the cached file.
 			TryInit(videoFullPath);
 			int frameIndex = 0;
 			int positionMs = 0;
@@ -155,11 +153,11 @@ namespace Util.Video2Gif.Core
 		}
 
 		/// <summary>
-		/// Caches the first loaded video; the path is ignored once the file and engine exist.
+		/// Caches the loaded video; another path loads that video in its place.
 		/// </summary>
 		private static void TryInit(string videoFullPath)
 		{
-			if (inFile == null || engine == null)
+			if (inFile == null || engine == null || inFile.Filename != videoFullPath)
 			{
 				Init(videoFullPath);
 			}

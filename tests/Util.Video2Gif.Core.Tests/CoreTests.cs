@@ -45,6 +45,9 @@ namespace Util.Video2Gif.Core.Tests
             Assert.Equal("00 min 02 sec ", Context.GetDurationTimeString(second));
             Assert.Equal(25, Context.GetFPS(second));
             Assert.Equal("640x360", Context.GetResolutionSize(second));
+
+            // A call with another path than the one loaded reads that other video.
+            Assert.Equal("320x240", Context.GetResolutionSize(first));
         }
 
         [Fact]
