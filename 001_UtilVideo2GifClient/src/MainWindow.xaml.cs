@@ -521,6 +521,7 @@ namespace Util.Video2Gif.Client
                 // Report progress back to parent thread.
                 (sender as BackgroundWorker).ReportProgress(ms);
             }
+            engine.Dispose();
         }
 
         private void worker_Extract_ProgressChanged(object sender, ProgressChangedEventArgs e)

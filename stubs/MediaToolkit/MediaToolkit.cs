@@ -8,8 +8,15 @@ using System.IO;
 
 namespace MediaToolkit
 {
-    public class Engine
+    public class Engine : IDisposable
     {
+        /// <summary>
+        /// Nothing is held between calls: each call's ffmpeg process has ended when it returns.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>
         /// Probes the input file and fills its Metadata.
         /// </summary>
