@@ -652,7 +652,7 @@ namespace Util.Video2Gif.Client
                 sfWizzard.HelpVisible = true;
                 progressCreateGif.IsEnabled = false;
                 btnCreateGif.Visibility = Visibility.Hidden;
-                this.lblProgressExtractInfo.Text = "done";
+                this.lblCreateGifInfo.Text = "done";
                 sfWizzard.UpdateLayout();
                 this.UpdateLayout();
                 sfWizzard.Focus();
