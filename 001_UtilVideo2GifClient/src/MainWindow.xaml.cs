@@ -122,6 +122,7 @@ namespace Util.Video2Gif.Client
                     BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
                     worker.DoWork += this.worker_Gif_DoWork;
                     worker.ProgressChanged += this.worker_Gif_ProgressChanged;
+                    worker.RunWorkerCompleted += this.worker_RunWorkerCompleted;
                     Config.MaxFrames = Context.GetDurationTotalMS(Config.VideoFile);
                     worker.RunWorkerAsync();
                 }
@@ -154,6 +155,7 @@ namespace Util.Video2Gif.Client
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
             worker.DoWork += this.worker_Extract_DoWork;
             worker.ProgressChanged += this.worker_Extract_ProgressChanged;
+            worker.RunWorkerCompleted += this.worker_RunWorkerCompleted;
             Config.MaxFrames = Context.GetDurationTotalMS(Config.VideoFile);
             worker.RunWorkerAsync();
         }
@@ -552,11 +554,11 @@ namespace Util.Video2Gif.Client
         /// </summary>
         private void worker_Gif_DoWork(object sender, DoWorkEventArgs e)
         {
+            MagickImageCollection images = new MagickImageCollection();
             try
             {
                 var dirInfo = new DirectoryInfo(HomeDir.GetPath());
                 var files = dirInfo.GetFiles("img_*.jpeg");
-                MagickImageCollection images = new MagickImageCollection();
                 // The per-frame steps share 70 progress points, and the fixed steps 76, 90 and 100
                 // follow. With 35 frames the slice is 2, so reports go 1, 3, 5 and so on. With no
                 // frames the division gives infinity without throwing, and the loop is skipped.
@@ -630,11 +632,11 @@ namespace Util.Video2Gif.Client
                 }
                 (sender as BackgroundWorker).ReportProgress(100);
             }
-            catch (System.Exception ex)
+            // A failure reaches worker_RunWorkerCompleted without progress 100, so the wizard
+            // does not move on as if the GIF had been written.
+            finally
             {
-                // Notify the user
-                (sender as BackgroundWorker).ReportProgress(100);
-                System.Windows.MessageBox.Show(ex.Message, "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                images.Dispose();
             }
         }
 
@@ -658,6 +660,23 @@ namespace Util.Video2Gif.Client
                 sfWizzard.Focus();
                 sfWizzard.MoveNext();
                 this.Cursor = System.Windows.Input.Cursors.Arrow;
+            }
+        }
+
+        /// <summary>
+        /// Shows why an extraction or GIF failed, and gives the wizard back so the step can be
+        /// taken again or left.
+        /// </summary>
+        private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                sfWizzard.BackEnabled = true;
+                sfWizzard.HelpVisible = true;
+                btnExtractFrames.IsEnabled = true;
+                btnCreateGif.IsEnabled = true;
+                this.Cursor = System.Windows.Input.Cursors.Arrow;
+                System.Windows.MessageBox.Show(e.Error.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
     }
