@@ -185,7 +185,7 @@ namespace Util.Video2Gif.Client
                 lblVideoWarning.Visibility = Visibility.Hidden;
                 // Convert.ToInt32 rounds the seconds, so the thresholds compare against a rounded
                 // duration.
-                int durationSeconds = Convert.ToInt32(Context.GetDurationTotaSeconds(Config.VideoFile));
+                int durationSeconds = Convert.ToInt32(Context.GetDurationTotalSeconds(Config.VideoFile));
                 // Videos of 271 s or more leave Next disabled, as set by InitFirstTimeUI, and only
                 // show the warning.
                 if (durationSeconds < 271)
@@ -288,7 +288,7 @@ namespace Util.Video2Gif.Client
         {
             string retValue = "";
             // How many frames are there?
-            int framesMax = Convert.ToInt32((Context.GetDurationTotaSeconds(Config.VideoFile) * 1000) / Config.ExtractFrameEveryXMilliSeconds).ToString().Length;
+            int framesMax = Convert.ToInt32((Context.GetDurationTotalSeconds(Config.VideoFile) * 1000) / Config.ExtractFrameEveryXMilliSeconds).ToString().Length;
             int framesCurrent = frameNr.ToString().Length;
             if (framesCurrent < framesMax)
             {

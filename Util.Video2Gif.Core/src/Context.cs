@@ -78,7 +78,7 @@ namespace Util.Video2Gif.Core
 			return inFile.Metadata.Duration.TotalMilliseconds;
 		}
 
-		public static double GetDurationTotaSeconds(string videoFullPath)
+		public static double GetDurationTotalSeconds(string videoFullPath)
 		{
 			TryInit(videoFullPath);
 			return inFile.Metadata.Duration.TotalSeconds;

@@ -37,7 +37,7 @@ namespace Util.Video2Gif.Core.Tests
             Context.Init(first);
             Assert.Equal("00 min 02 sec 500 ms", Context.GetDurationTimeString(first));
             Assert.Equal(2500, Context.GetDurationTotalMS(first));
-            Assert.Equal(2.5, Context.GetDurationTotaSeconds(first));
+            Assert.Equal(2.5, Context.GetDurationTotalSeconds(first));
             Assert.Equal(10, Context.GetFPS(first));
             Assert.Equal("320x240", Context.GetResolutionSize(first));
 
