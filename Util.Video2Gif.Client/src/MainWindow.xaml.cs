@@ -123,7 +123,7 @@ namespace Util.Video2Gif.Client
                     worker.DoWork += this.worker_Gif_DoWork;
                     worker.ProgressChanged += this.worker_Gif_ProgressChanged;
                     worker.RunWorkerCompleted += this.worker_RunWorkerCompleted;
-                    Config.MaxFrames = Context.GetDurationTotalMS(Config.VideoFile);
+                    Config.DurationTotalMS = Context.GetDurationTotalMS(Config.VideoFile);
                     worker.RunWorkerAsync();
                 }
             }
@@ -156,7 +156,7 @@ namespace Util.Video2Gif.Client
             worker.DoWork += this.worker_Extract_DoWork;
             worker.ProgressChanged += this.worker_Extract_ProgressChanged;
             worker.RunWorkerCompleted += this.worker_RunWorkerCompleted;
-            Config.MaxFrames = Context.GetDurationTotalMS(Config.VideoFile);
+            Config.DurationTotalMS = Context.GetDurationTotalMS(Config.VideoFile);
             worker.RunWorkerAsync();
         }
 
@@ -530,8 +530,8 @@ namespace Util.Video2Gif.Client
         {
             this.progressExtractFrames.Value = e.ProgressPercentage;
             // Completion is detected from the reported position reaching the duration in ms, held
-            // in MaxFrames. A report that only comes within 1 ms of it also counts.
-            if (Config.MaxFrames > 0 && e.ProgressPercentage >= Config.MaxFrames - 1)
+            // in DurationTotalMS. A report that only comes within 1 ms of it also counts.
+            if (Config.DurationTotalMS > 0 && e.ProgressPercentage >= Config.DurationTotalMS - 1)
             {
                 sfWizzard.BackEnabled = true;
                 sfWizzard.BackVisible = true;
@@ -645,7 +645,7 @@ namespace Util.Video2Gif.Client
             this.progressCreateGif.Value = e.ProgressPercentage;
             // Only an exact 100 unlocks the wizard; the 70-point frame phase and the 76/90 steps
             // never reach it.
-            if (Config.MaxFrames > 0 && e.ProgressPercentage == 100 )
+            if (Config.DurationTotalMS > 0 && e.ProgressPercentage == 100 )
             {
                 sfWizzard.BackEnabled = true;
                 sfWizzard.BackVisible = true;

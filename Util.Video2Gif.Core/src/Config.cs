@@ -8,10 +8,10 @@ namespace Util.Video2Gif.Core
 	{
 		static Config()
 		{
-			// -1 here and for MaxFrames below acts as an unset marker, so readers must test for it
-			// before using either value.
+			// -1 here and for DurationTotalMS below acts as an unset marker, so readers must test for
+			// it before using either value.
 			Config.ExtractFrameEveryXMilliSeconds = -1;
-			Config.MaxFrames = -1.0;
+			Config.DurationTotalMS = -1.0;
 			Config.NrOfColors = 256;
 			Config.GifFile = "";
 			Config.VideoFile = "";
@@ -38,7 +38,7 @@ namespace Util.Video2Gif.Core
 			set;
 		}
 
-		public static double MaxFrames
+		public static double DurationTotalMS
 		{
 			get;
 			set;
