@@ -25,16 +25,16 @@ namespace Util.Video2Gif.Core
 			int positionMs = 0;
             // The whole loop runs through the dispatcher, so the caller's thread waits on every
             // thumbnail call.
-            await appDispatcher.Invoke<Task>(new Func<Task>(async () =>
+            await appDispatcher.Invoke<Task>(async () =>
             {
                 // Frames are taken at 0, step, 2*step... below the duration, e.g. a 1000 ms clip
                 // with a 300 ms step gives img_0 to img_3 at 0, 300, 600 and 900 ms. A step of
                 // zero or less never advances and never ends.
-                while ((double)positionMs < inFile.Metadata.Duration.TotalMilliseconds)
+                while (positionMs < inFile.Metadata.Duration.TotalMilliseconds)
                 {
                     ConversionOptions conversionOptions = new ConversionOptions
                     {
-                        Seek = TimeSpan.FromMilliseconds((double)positionMs)
+                        Seek = TimeSpan.FromMilliseconds(positionMs)
                     };
                     MediaFile outputFile = new MediaFile
                     {
@@ -44,7 +44,7 @@ namespace Util.Video2Gif.Core
                     positionMs += extractFrameEveryXMilliSeconds;
                     frameIndex++;
                 }
-            }));
+            });
 		}
 
 		/// <summary>
