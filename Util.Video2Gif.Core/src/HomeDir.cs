@@ -25,7 +25,7 @@ namespace Util.Video2Gif.Core
 			bool result = false;
 			try
 			{
-				result = Directory.Exists(GetSpecialFolder(isRoamingFolder) + "\\V2G");
+				result = Directory.Exists(GetSpecialFolder(isRoamingFolder) + "\\" + APP_DIR);
 			}
 			catch
 			{
@@ -48,12 +48,12 @@ namespace Util.Video2Gif.Core
 		/// </summary>
 		public static string GetPath(bool isRoamingFolder = false)
 		{
-			string text = GetSpecialFolder(isRoamingFolder) + "\\V2G";
-			if (!Directory.Exists(text))
+			string path = GetSpecialFolder(isRoamingFolder) + "\\" + APP_DIR;
+			if (!Directory.Exists(path))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(path);
 			}
-			return text;
+			return path;
 		}
 
 		public static string MakeFullHomePath(string theFileNameOnly, bool isRoamingFolder = false)
