@@ -73,13 +73,13 @@ namespace Util.Video2Gif.Client
 
                     // IsChecked is a nullable bool; an indeterminate (null) box counts as
                     // unchecked.
-                    Config.OptionsLiquidRescale = this.chkLiquidRescale.IsChecked.HasValue && this.chkLiquidRescale.IsChecked.Value ? true : false;
-                    Config.OptionsGrayScale = this.chkGrayScale.IsChecked.HasValue && this.chkGrayScale.IsChecked.Value ? true : false;
-                    Config.OptionsSepia = this.chkSepia.IsChecked.HasValue && this.chkSepia.IsChecked.Value ? true : false;
-                    Config.OptionsBlur = this.chkBlur.IsChecked.HasValue && this.chkBlur.IsChecked.Value ? true : false;
-                    Config.OptionsNoise = this.chkNoise.IsChecked.HasValue && this.chkNoise.IsChecked.Value ? true : false;
-                    Config.OptionsCharcoal = this.chkCharcoal.IsChecked.HasValue && this.chkCharcoal.IsChecked.Value ? true : false;
-                    Config.OptionsOilPaint = this.chkOilPaint.IsChecked.HasValue && this.chkOilPaint.IsChecked.Value ? true : false;
+                    Config.OptionsLiquidRescale = this.chkLiquidRescale.IsChecked.HasValue && this.chkLiquidRescale.IsChecked.Value;
+                    Config.OptionsGrayScale = this.chkGrayScale.IsChecked.HasValue && this.chkGrayScale.IsChecked.Value;
+                    Config.OptionsSepia = this.chkSepia.IsChecked.HasValue && this.chkSepia.IsChecked.Value;
+                    Config.OptionsBlur = this.chkBlur.IsChecked.HasValue && this.chkBlur.IsChecked.Value;
+                    Config.OptionsNoise = this.chkNoise.IsChecked.HasValue && this.chkNoise.IsChecked.Value;
+                    Config.OptionsCharcoal = this.chkCharcoal.IsChecked.HasValue && this.chkCharcoal.IsChecked.Value;
+                    Config.OptionsOilPaint = this.chkOilPaint.IsChecked.HasValue && this.chkOilPaint.IsChecked.Value;
                     // The indexes follow the order of the ComboBoxItems in the XAML. No selection
                     // (-1) falls through to 256.
                     switch (cboColors.SelectedIndex)
