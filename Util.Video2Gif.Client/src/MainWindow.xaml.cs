@@ -435,21 +435,21 @@ namespace Util.Video2Gif.Client
             string[] widthHeight = Context.GetResolutionSize(Config.VideoFile).Trim().Split('x');
             int w = Convert.ToInt32(widthHeight[0].Trim());
             int h = Convert.ToInt32(widthHeight[1].Trim());
-            int w_1 = w / 2;
-            int w_2 = w / 4;
-            int h_1 = h / 2;
-            int h_2 = h / 4;
+            int halfWidth = w / 2;
+            int quarterWidth = w / 4;
+            int halfHeight = h / 2;
+            int quarterHeight = h / 4;
             int idx = 0;
             // Half and quarter sizes are offered only when both sides stay above 149 x 110. A
             // 1920x1080 source adds 960 x 540 and 480 x 270, while 640x360 adds only 320 x 180.
-            if (w_1 > 149 && h_1 > 110)
+            if (halfWidth > 149 && halfHeight > 110)
             {
-                this.cboGifResolution.Items.Add($"{w_1} x {h_1}");
+                this.cboGifResolution.Items.Add($"{halfWidth} x {halfHeight}");
                 idx++;
             }
-            if (w_2 > 149 && h_2 > 110)
+            if (quarterWidth > 149 && quarterHeight > 110)
             {
-                this.cboGifResolution.Items.Add($"{w_2} x {h_2}");
+                this.cboGifResolution.Items.Add($"{quarterWidth} x {quarterHeight}");
                 idx++;
             }
             this.cboGifResolution.Items.Add("640 x 480");
