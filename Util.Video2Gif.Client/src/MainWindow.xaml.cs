@@ -287,12 +287,12 @@ namespace Util.Video2Gif.Client
         private string Normalize(int frameNr)
         {
             string retValue = "";
-            // How many frames are there?
-            int framesMax = Convert.ToInt32((Context.GetDurationTotalSeconds(Config.VideoFile) * 1000) / Config.ExtractFrameEveryXMilliSeconds).ToString().Length;
-            int framesCurrent = frameNr.ToString().Length;
-            if (framesCurrent < framesMax)
+            // The number of digits in the frame count.
+            int maxDigits = Convert.ToInt32((Context.GetDurationTotalSeconds(Config.VideoFile) * 1000) / Config.ExtractFrameEveryXMilliSeconds).ToString().Length;
+            int currentDigits = frameNr.ToString().Length;
+            if (currentDigits < maxDigits)
             {
-                for (int i = 0; i < framesMax - framesCurrent; i++)
+                for (int i = 0; i < maxDigits - currentDigits; i++)
                 {
                     retValue += "0";
                 }
